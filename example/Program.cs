@@ -1,5 +1,6 @@
-// The start: plays the host's part. It builds in code the objects that the scenes would hold, starts
-// at build index 0, loads the menu, then level 1, and runs frames until the countdown times out.
+// The start: plays the host's part. It runs the ads server replacement on loopback, builds in code the
+// objects that the scenes would hold, starts at build index 0, loads the menu, shows an in-house ad,
+// then loads level 1 and runs frames until the countdown times out.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -21,6 +22,7 @@ public static class Scenes {
 		}
 		if (buildIndex == 1) {
 			new GameObject("BannerController").AddComponent<BannerController>();
+			new GameObject("InHouseAd").AddComponent<RawImage>().enabled = false;
 			return "Menu";
 		}
 		new GameObject("isCountDown");
@@ -83,10 +85,16 @@ public static class Scenes {
 
 public static class Program {
 	static void Main () {
+		AdsServer server = new AdsServer();
+		Environment.SetEnvironmentVariable("WWW_REDIRECT", "https://ads.example/=" + server.address);
 		Engine.BuildScene = Scenes.Build;
 		SceneManager.LoadScene(0);
 		Run(60);
 		SceneManager.LoadScene(1);
+		RawImage inHouseAd = GameObject.Find("InHouseAd").GetComponent<RawImage>();
+		AdsController.Instance.getNextAd(inHouseAd);
+		Console.WriteLine("In-house ad shown: " + inHouseAd.texture.width + "x" + inHouseAd.texture.height);
+		AdsController.Instance.OpenPlayStore(0);
 		Run(60);
 		SceneManager.LoadScene(2);
 		string shown = null;
