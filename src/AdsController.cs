@@ -130,10 +130,10 @@ public class AdsController : MonoBehaviour {
 						if (saveImage(i, imgRequest.texture)) {
 							saveUrls(i, adsRepository.urls[i]);
 						} else {
-							saveUrl(i, DEFAULT_URLS[i]);
+							saveUrl(i, DEFAULT_URLS[i % DEFAULT_URLS.Length]);
 						}
 					} else {
-						saveUrl(i, DEFAULT_URLS[i]);
+						saveUrl(i, DEFAULT_URLS[i % DEFAULT_URLS.Length]);
 					}
 				}
 			}

@@ -57,6 +57,6 @@ public class AlwaysSpin : MonoBehaviour {
 		isStopping = true;
 		iTween.Stop(gameObject);
 		yield return new WaitForSeconds(0.1f);
-		iTween.ValueTo(gameObject, iTween.Hash("from", speed, "to", 0, "time", animationTime, "onupdate", "updateValue", "onupdatetarget", gameObject));
+		iTween.ValueTo(gameObject, iTween.Hash("from", speed, "to", 0f, "time", animationTime, "onupdate", "updateValue", "onupdatetarget", gameObject));
 	}
 }

@@ -17,7 +17,7 @@ public class iTween : MonoBehaviour {
 		return table;
 	}
 
-	/// <summary>Sends onupdate with the value to onupdatetarget each frame, ending on to.</summary>
+	/// <summary>Sends onupdate with the float value to onupdatetarget each frame, ending on to.</summary>
 	public static void ValueTo (GameObject target, Hashtable args) {
 		target.AddComponent<iTween>().args = args;
 	}
@@ -44,7 +44,7 @@ public class iTween : MonoBehaviour {
 			Vector3 to = (Vector3)args["scale"];
 			transform.localScale = new Vector3(Lerp(scaleFrom.x, to.x, t), Lerp(scaleFrom.y, to.y, t), Lerp(scaleFrom.z, to.z, t));
 		} else {
-			float value = Lerp(Convert.ToSingle(args["from"]), Convert.ToSingle(args["to"]), t);
+			float value = Lerp((float)args["from"], (float)args["to"], t);
 			((GameObject)args["onupdatetarget"]).SendMessage((string)args["onupdate"], value);
 		}
 		if (t >= 1f) {
