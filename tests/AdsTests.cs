@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 1-8: in-house ads, network ads, push links and screen analytics.
+/// In-house ads, network ads, push links and screen analytics.
 /// </summary>
 public class AdsTests {
 	[Fact]

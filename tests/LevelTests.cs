@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 9-18: the level objects, the countdown, and the settings and pause panels of level 1.
+/// The level objects, the countdown, and the settings and pause panels of level 1.
 /// </summary>
 public class LevelTests {
 	[Fact]
