@@ -146,7 +146,7 @@ public class AdsController : MonoBehaviour {
 	/// Opens link i of the ad being shown, or the default link i when no cached ad is current.
 	/// </summary>
 	public void OpenPlayStore (int i) {
-		string url = string.Empty;
+		string url;
 		int numAds = getNumAds();
 		if (numAds > 0) {
 			if (currentAd < numAds && currentAd != -1) {
@@ -187,7 +187,7 @@ public class AdsController : MonoBehaviour {
 	}
 
 	public void OnMessageReceived (object sender, MessageReceivedEventArgs e) {
-		string url = string.Empty;
+		string url;
 		// Only acts when the user opened the notification and its data carries a "url" entry.
 		if (e.Message.NotificationOpened && e.Message.Data.TryGetValue("url", out url)) {
 			Application.OpenURL(url);

@@ -64,7 +64,7 @@ public class CountDownTimer : MonoBehaviour {
 		// Adding 1 rounds the display up: 9.3 s shows 00:10 and 0.4 s shows 00:01.
 		int minutes = (int)(time + 1f) / 60;
 		int seconds = (int)(time + 1f) % 60;
-		gameObject.GetComponentInChildren<Text>().text = (minutes < 10 ? "0" + minutes : string.Empty + minutes) + ":" + (seconds < 10 ? "0" + seconds : string.Empty + seconds);
+		gameObject.GetComponentInChildren<Text>().text = (minutes < 10 ? "0" + minutes : minutes.ToString()) + ":" + (seconds < 10 ? "0" + seconds : seconds.ToString());
 	}
 
 	public void StopTimer () {
